@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
 using System.Web;
-using SHDocVw;
 
 namespace FastOpen
 {
@@ -434,7 +433,7 @@ namespace FastOpen
 					FileData file=lb.SelectedItem as FileData;
 					// Virtual entries are started with their stored parameters and are not checked
 					// for existence on disk.
-					if(file.FileType==FileType.Virtual)
+					if(file.FileType==FileType.Inner)
 					{
 						ProcessStartInfo pi=new ProcessStartInfo(file.FilePath,file.FileParam);
 						Process.Start(pi);

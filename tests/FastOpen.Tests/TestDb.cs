@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using Mono.Data.Sqlite;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace FastOpen.Tests
+{
+	/// <summary>
+	/// Runs the tests in a folder of their own, as the program runs in its output folder: a fresh
+	/// FastOpen.mdb made from FastOpen.sql, and FastOpen.exe.config for Config's setters.
+	/// </summary>
+	public static class TestDb
+	{
+		public static readonly string Dir = Path.Combine(Path.GetTempPath(), "FastOpen.Tests." + Guid.NewGuid().ToString("N"));
+		private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+
+		public static void Fresh()
+		{
+			if (!Directory.Exists(Dir))
+			{
+				Directory.CreateDirectory(Dir);
+				File.Copy(Path.Combine(Bin, "FastOpen.Tests.dll.config"), Path.Combine(Dir, "FastOpen.exe.config"));
+				Directory.SetCurrentDirectory(Dir);
+			}
+			File.Delete("FastOpen.mdb");
+			using (SqliteConnection conn = new SqliteConnection("Data Source=FastOpen.mdb;Version=3"))
+			{
+				conn.Open();
+				new SqliteCommand(File.ReadAllText(Path.Combine(Bin, "FastOpen.sql")), conn).ExecuteNonQuery();
+			}
+		}
+
+		/// <summary>
+		/// A new empty folder under the test folder.
+		/// </summary>
+		public static string NewFolder()
+		{
+			string dir = Path.Combine(Dir, Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+	}
+}
