@@ -15,6 +15,11 @@ namespace FastOpen
 		#region Define
 		[DllImport("Shell32.dll")]
 		public static extern bool SHGetSpecialFolderPath(IntPtr hwndOwner, StringBuilder lpszPath, int nFolder, bool fCreate);
+		[DllImport("user32.dll")]
+		public static extern bool RegisterHotKey(IntPtr hWnd, int id, KeyModifiers fsModifiers, Keys vk);
+		[DllImport("user32.dll")]
+		public static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+		public const int WM_HOTKEY = 0x0312;
 		public enum CSIDL
 		{
 			CSIDL_PROGRAMS = 0x0002,
@@ -34,6 +39,10 @@ namespace FastOpen
 		/// </summary>
 		public static FormMain MainInstance;
 		public NotifyIconEx ni;
+		/// <summary>
+		/// The mode each hotkey opens, by its id less one: the display hotkey, then one per mode.
+		/// </summary>
+		private static readonly Mode[] HotkeyModes = { Mode.FileMode, Mode.FileMode, Mode.UrlMode, Mode.GoogleMode, Mode.BaiduMode, Mode.DictMode, Mode.WeatherMode };
 		#endregion
 
 		[STAThread]
@@ -46,11 +55,13 @@ namespace FastOpen
 		public FormHide()
 		{
 			ContextMenu menu = new ContextMenu();
+			menu.MenuItems.Add("Hotkey...", new EventHandler(miHotkey_Click));
 			menu.MenuItems.Add("Exit", new EventHandler(miExit_Click));
 			ni = new NotifyIconEx(SystemIcons.Application, "FastOpen", menu);
 			ni.Visible = true;
 			// The index thread reports back through BeginInvoke, which needs the handle.
 			CreateHandle();
+			RegisterHotkeys();
 
 			UpdateHot();
 			if (Config.Cached)
@@ -62,6 +73,64 @@ namespace FastOpen
 		protected override void SetVisibleCore(bool value)
 		{
 			base.SetVisibleCore(false);
+		}
+
+		protected override void WndProc(ref Message m)
+		{
+			if (m.Msg == WM_HOTKEY)
+			{
+				UpdateHot();
+				if (MainInstance == null)
+					MainInstance = new FormMain();
+				MainInstance.EnterMode(HotkeyModes[(int)m.WParam - 1]);
+			}
+			base.WndProc(ref m);
+		}
+
+		private void RegisterHotkeys()
+		{
+			string[] hotkeys = { Config.Hotkey, Config.FileHotkey, Config.UrlHotkey, Config.GoogleHotkey, Config.BaiduHotkey, Config.DictHotkey, Config.WeatherHotkey };
+			for (int i = 0; i < hotkeys.Length; i++)
+			{
+				KeyModifiers modifiers;
+				Keys key;
+				if (ParseHotkey(hotkeys[i], out modifiers, out key))
+					RegisterHotKey(Handle, i + 1, modifiers, key);
+			}
+		}
+
+		private void UnregisterHotkeys()
+		{
+			for (int i = 0; i < HotkeyModes.Length; i++)
+				UnregisterHotKey(Handle, i + 1);
+		}
+
+		/// <summary>
+		/// Reads FormHotkey's form, such as "Ctrl + Shift + Alt + Win + K" or "F5": the modifier
+		/// words, then F1-F24, a letter or a digit. False where no key is given, as in "".
+		/// </summary>
+		public static bool ParseHotkey(string text, out KeyModifiers modifiers, out Keys key)
+		{
+			modifiers = KeyModifiers.None;
+			key = Keys.None;
+			foreach (string part in text.Split('+'))
+			{
+				string word = part.Trim();
+				int n;
+				if (word == "Ctrl")
+					modifiers |= KeyModifiers.Control;
+				else if (word == "Shift")
+					modifiers |= KeyModifiers.Shift;
+				else if (word == "Alt")
+					modifiers |= KeyModifiers.Alt;
+				else if (word == "Win")
+					modifiers |= KeyModifiers.Windows;
+				else if (word.StartsWith("F") && int.TryParse(word.Substring(1), out n) && n >= 1 && n <= 24)
+					key = Keys.F1 + n - 1;
+				else if (word.Length == 1 && ((word[0] >= 'A' && word[0] <= 'Z') || (word[0] >= '0' && word[0] <= '9')))
+					key = (Keys)word[0];
+			}
+			return key != Keys.None;
 		}
 
 		/// <summary>
@@ -100,8 +169,26 @@ namespace FastOpen
 			FileBpl.StartWatch();
 		}
 
+		private void miHotkey_Click(object sender, EventArgs e)
+		{
+			FormHotkey form = new FormHotkey();
+			if (form.ShowDialog() == DialogResult.OK)
+			{
+				Config.Hotkey = form.tbHotkey.Text;
+				Config.FileHotkey = form.tbFileHotkey.Text;
+				Config.UrlHotkey = form.tbUrlHotkey.Text;
+				Config.GoogleHotkey = form.tbGoogleHotkey.Text;
+				Config.BaiduHotkey = form.tbBaiduHotkey.Text;
+				Config.DictHotkey = form.tbDictHotkey.Text;
+				Config.WeatherHotkey = form.tbWeatherHotkey.Text;
+				UnregisterHotkeys();
+				RegisterHotkeys();
+			}
+		}
+
 		private void miExit_Click(object sender, EventArgs e)
 		{
+			UnregisterHotkeys();
 			ni.Visible = false;
 			Application.Exit();
 		}

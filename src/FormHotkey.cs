@@ -43,7 +43,7 @@ namespace FastOpen
 		private bool isWinPressed = false;
 
 		/// <summary>
-		/// Holds the last non-modifier KeyValue and is 0 when none is held.
+		/// Holds the last non-modifier key code and is 0 when none is held.
 		/// </summary>
 		private int key = 0;
 		
@@ -198,6 +198,9 @@ namespace FastOpen
 			this.tbDictHotkey.Size = new System.Drawing.Size(152, 21);
 			this.tbDictHotkey.TabIndex = 11;
 			this.tbDictHotkey.Text = "";
+			this.tbDictHotkey.KeyDown += new System.Windows.Forms.KeyEventHandler(this.tbHotkey_KeyDown);
+			this.tbDictHotkey.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.tbHotkey_KeyPress);
+			this.tbDictHotkey.KeyUp += new System.Windows.Forms.KeyEventHandler(this.tbHotkey_KeyUp);
 			// 
 			// lblDictHotkey
 			// 
@@ -215,6 +218,9 @@ namespace FastOpen
 			this.tbWeatherHotkey.Size = new System.Drawing.Size(152, 21);
 			this.tbWeatherHotkey.TabIndex = 13;
 			this.tbWeatherHotkey.Text = "";
+			this.tbWeatherHotkey.KeyDown += new System.Windows.Forms.KeyEventHandler(this.tbHotkey_KeyDown);
+			this.tbWeatherHotkey.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.tbHotkey_KeyPress);
+			this.tbWeatherHotkey.KeyUp += new System.Windows.Forms.KeyEventHandler(this.tbHotkey_KeyUp);
 			// 
 			// lblWeatherHotkey
 			// 
@@ -232,6 +238,9 @@ namespace FastOpen
 			this.tbUrlHotkey.Size = new System.Drawing.Size(152, 21);
 			this.tbUrlHotkey.TabIndex = 5;
 			this.tbUrlHotkey.Text = "";
+			this.tbUrlHotkey.KeyDown += new System.Windows.Forms.KeyEventHandler(this.tbHotkey_KeyDown);
+			this.tbUrlHotkey.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.tbHotkey_KeyPress);
+			this.tbUrlHotkey.KeyUp += new System.Windows.Forms.KeyEventHandler(this.tbHotkey_KeyUp);
 			// 
 			// lblUrlHotkey
 			// 
@@ -289,8 +298,7 @@ namespace FastOpen
 		}
 
 		/// <summary>
-		/// Shared by the display, file, Google and Baidu boxes. The URL, dictionary and weather
-		/// boxes are not wired to it.
+		/// Shared by all seven hotkey boxes.
 		/// </summary>
 		private void tbHotkey_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
@@ -303,7 +311,7 @@ namespace FastOpen
 			else if (e.KeyCode == Keys.LWin || e.KeyCode == Keys.RWin)
 				isWinPressed = true;
 			else
-				key = e.KeyValue;
+				key = (int)e.KeyCode;
 
 			SetHotkey(sender as TextBox);
 
