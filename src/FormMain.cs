@@ -484,6 +484,7 @@ namespace FastOpen
 				{
 					ProcessStartInfo pi=new ProcessStartInfo("iexplore.exe",text);
 					Process.Start(pi);
+					UrlBpl.Update(text,"");
 					this.Close();
 					FormHide.MainInstance=null;
 				}
@@ -491,6 +492,7 @@ namespace FastOpen
 				{
 					ProcessStartInfo pi=new ProcessStartInfo("iexplore.exe",String.Format(Config.GoogleUrl,HttpUtility.UrlEncode(text)));
 					Process.Start(pi);
+					GoogleBpl.Update(text);
 					this.Close();
 					FormHide.MainInstance=null;
 				}
@@ -500,6 +502,7 @@ namespace FastOpen
 					// branch uses.
 					ProcessStartInfo pi=new ProcessStartInfo("iexplore.exe",String.Format(Config.BaiduUrl,HttpUtility.UrlEncode(text,System.Text.Encoding.Default)));
 					Process.Start(pi);
+					GoogleBpl.Update(text);
 					this.Close();
 					FormHide.MainInstance=null;
 				}
@@ -507,6 +510,7 @@ namespace FastOpen
 				{
 					ProcessStartInfo pi=new ProcessStartInfo("iexplore.exe",String.Format(Config.DictUrl,HttpUtility.UrlEncode(text,System.Text.Encoding.Default)));
 					Process.Start(pi);
+					DictBpl.Update(text);
 					this.Close();
 					FormHide.MainInstance=null;
 				}
@@ -514,6 +518,7 @@ namespace FastOpen
 				{
 					ProcessStartInfo pi=new ProcessStartInfo("iexplore.exe",String.Format(Config.WeatherUrl,HttpUtility.UrlEncode(text,System.Text.Encoding.Default)));
 					Process.Start(pi);
+					WeatherBpl.Update(text);
 					this.Close();
 					FormHide.MainInstance=null;
 				}

@@ -9,7 +9,8 @@ namespace FastOpen.Tests
 {
 	/// <summary>
 	/// Runs the tests in a folder of their own, as the program runs in its output folder: a fresh
-	/// FastOpen.mdb made from FastOpen.sql, and FastOpen.exe.config for Config's setters.
+	/// FastOpen.mdb made from FastOpen.sql, FastOpen.exe.config for Config's setters, and the browser
+	/// stand-in.
 	/// </summary>
 	public static class TestDb
 	{
@@ -22,6 +23,7 @@ namespace FastOpen.Tests
 			{
 				Directory.CreateDirectory(Dir);
 				File.Copy(Path.Combine(Bin, "FastOpen.Tests.dll.config"), Path.Combine(Dir, "FastOpen.exe.config"));
+				File.Copy(Path.Combine(Bin, "iexplore.exe"), Path.Combine(Dir, "iexplore.exe"));
 				Directory.SetCurrentDirectory(Dir);
 			}
 			File.Delete("FastOpen.mdb");

@@ -1,0 +1,67 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace FastOpen.Tests
+{
+	/// <summary>
+	/// Drives FormMain as a person does: text typed into its box, then keys pressed there.
+	/// </summary>
+	public class FormMainTests
+	{
+		public FormMainTests()
+		{
+			TestDb.Fresh();
+		}
+
+		private static object Field(FormMain form, string name)
+		{
+			return typeof(FormMain).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+		}
+
+		private static FormMain Type(string text)
+		{
+			FormMain form = new FormMain();
+			((TextBox)Field(form, "tb")).Text = text;
+			return form;
+		}
+
+		private static void Press(FormMain form, Keys keyData)
+		{
+			typeof(FormMain).GetMethod("tb_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { Field(form, "tb"), new KeyEventArgs(keyData) });
+		}
+
+		private static ListBox.ObjectCollection Listed(FormMain form)
+		{
+			return ((ListBox)Field(form, "lb")).Items;
+		}
+
+		[Fact]
+		public void EnterRecordsTheTextSoItIsListedNextTimeMostVisitedFirst()
+		{
+			Press(Type("d:apple"), Keys.Enter);
+			Press(Type("d:pear"), Keys.Enter);
+			Press(Type("d:pear"), Keys.Enter);
+
+			ListBox.ObjectCollection items = Listed(Type("d:"));
+			Assert.Equal(2, items.Count);
+			Assert.Equal("pear", items[0].ToString());
+			Assert.Equal("apple", items[1].ToString());
+		}
+
+		[Fact]
+		public void EnterOnAFileThatIsGoneRemovesItsRow()
+		{
+			FileBpl.Insert("/nowhere/ghost.txt", FileType.Auto);
+			FormMain form = Type("f:ghost");
+			Assert.Equal(1, Listed(form).Count);
+
+			Press(form, Keys.Enter);
+
+			Assert.Equal(0, Listed(form).Count);
+			Assert.Empty(FileBpl.Search(new ArrayList(new[] { "ghost" }), 15));
+		}
+	}
+}
