@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
+using Microsoft.Win32;
 
 namespace FastOpen
 {
@@ -55,7 +56,10 @@ namespace FastOpen
 		public FormHide()
 		{
 			ContextMenu menu = new ContextMenu();
+			menu.MenuItems.Add("Config...", new EventHandler(miConfig_Click));
 			menu.MenuItems.Add("Hotkey...", new EventHandler(miHotkey_Click));
+			menu.MenuItems.Add("Add file...", new EventHandler(miAddFile_Click));
+			menu.MenuItems.Add("Auto start", new EventHandler(miAutoStart_Click)).Checked = Config.AutoStart;
 			menu.MenuItems.Add("Exit", new EventHandler(miExit_Click));
 			ni = new NotifyIconEx(SystemIcons.Application, "FastOpen", menu);
 			ni.Visible = true;
@@ -167,6 +171,47 @@ namespace FastOpen
 		{
 			ni.ShowBalloon("Index created", "FastOpen has finished creating index, press the hotkey to use it.", NotifyIconEx.NotifyInfoFlags.Info, 10);
 			FileBpl.StartWatch();
+		}
+
+		/// <summary>
+		/// Writes Config.AutoStart and the program's value under the Run key, or deletes it.
+		/// </summary>
+		public static void SetAutoStart(bool autoStart)
+		{
+			Config.AutoStart = autoStart;
+			using (RegistryKey run = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+			{
+				if (autoStart)
+					run.SetValue("FastOpen", Application.ExecutablePath);
+				else
+					run.DeleteValue("FastOpen", false);
+			}
+		}
+
+		private void miConfig_Click(object sender, EventArgs e)
+		{
+			FormConfig form = new FormConfig();
+			form.lbl.Text = "Separate the extensions, and the folders, with commas, such as: exe, doc, txt.";
+			if (form.ShowDialog() == DialogResult.OK)
+			{
+				Config.IncludeExt = form.tbIncludeExt.Text;
+				Config.IncludeDir = form.tbIncludeDir.Text;
+				Config.ShowIcon = form.chbShowIcon.Checked;
+				StartCreateIndex();
+			}
+		}
+
+		private void miAddFile_Click(object sender, EventArgs e)
+		{
+			OpenFileDialog dialog = new OpenFileDialog();
+			if (dialog.ShowDialog() == DialogResult.OK)
+				FileBpl.Insert(dialog.FileName, FileType.Manual);
+		}
+
+		private void miAutoStart_Click(object sender, EventArgs e)
+		{
+			SetAutoStart(!Config.AutoStart);
+			(sender as MenuItem).Checked = Config.AutoStart;
 		}
 
 		private void miHotkey_Click(object sender, EventArgs e)

@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
+using System.IO;
+using System.Threading;
 using System.Xml;
+using Microsoft.Win32;
 using Xunit;
 
 namespace FastOpen.Tests
@@ -36,6 +39,52 @@ namespace FastOpen.Tests
 			Assert.Same(exts, Config.DirMap[b]);
 			Assert.Equal(2, exts.Count);
 			Assert.True(exts.Contains(".txt") && exts.Contains(".doc"));
+		}
+	
+		private static bool Indexed(string path)
+		{
+			for (int i = 0; i < 100; i++)
+			{
+				foreach (FileData file in FileBpl.Search(new ArrayList(new[] { Path.GetFileName(path) }), 15))
+					if (file.FilePath == path)
+						return true;
+				Thread.Sleep(100);
+			}
+			return false;
+		}
+
+		[Fact]
+		public void NewFolderIsIndexedAndWatched()
+		{
+			string dir = TestDb.NewFolder();
+			File.WriteAllText(Path.Combine(dir, "before.txt"), "");
+			Config.IncludeExt = "txt";
+			Config.IncludeDir = dir;
+
+			FileBpl.CreateIndex(Config.DirMap);
+			FileBpl.StartWatch();
+			Assert.True(Indexed(Path.Combine(dir, "before.txt")));
+
+			File.WriteAllText(Path.Combine(dir, "after.txt"), "");
+			Assert.True(Indexed(Path.Combine(dir, "after.txt")));
+		}
+
+		[Fact]
+		public void AutoStartWritesAndRemovesTheRunValue()
+		{
+			string run = @"Software\Microsoft\Windows\CurrentVersion\Run";
+			try
+			{
+				FormHide.SetAutoStart(true);
+				Assert.True(Config.AutoStart);
+				Assert.NotNull(Registry.CurrentUser.OpenSubKey(run).GetValue("FastOpen"));
+			}
+			finally
+			{
+				FormHide.SetAutoStart(false);
+			}
+			Assert.False(Config.AutoStart);
+			Assert.Null(Registry.CurrentUser.OpenSubKey(run).GetValue("FastOpen"));
 		}
 	}
 }
