@@ -56,11 +56,11 @@ namespace FastOpen.Tests
 		{
 			FileBpl.Insert("/nowhere/ghost.txt", FileType.Auto);
 			FormMain form = Type("f:ghost");
-			Assert.Equal(1, Listed(form).Count);
+			Assert.Single(Listed(form));
 
 			Press(form, Keys.Enter);
 
-			Assert.Equal(0, Listed(form).Count);
+			Assert.Empty(Listed(form));
 			Assert.Empty(FileBpl.Search(new ArrayList(new[] { "ghost" }), 15));
 		}
 	}
