@@ -144,6 +144,7 @@ int RegisterHotKey(long hwnd, int id, unsigned int modifiers, unsigned int vk)
 {
 	struct hotkey *h;
 	KeySym sym = vk_to_keysym(vk);
+	KeyCode code = 0;
 	pthread_t thread;
 	int ok = 0;
 
@@ -153,11 +154,13 @@ int RegisterHotKey(long hwnd, int id, unsigned int modifiers, unsigned int vk)
 		pthread_create(&thread, NULL, read_events, NULL);
 		pthread_detach(thread);
 	}
-	if (dpy != NULL && sym != NoSymbol && XKeysymToKeycode(dpy, sym) != 0) {
+	if (dpy != NULL && sym != NoSymbol)
+		code = XKeysymToKeycode(dpy, sym);
+	if (code != 0) {
 		h = calloc(1, sizeof *h);
 		h->hwnd = hwnd;
 		h->id = id;
-		h->code = XKeysymToKeycode(dpy, sym);
+		h->code = code;
 		h->mods = (modifiers & MOD_ALT ? Mod1Mask : 0) | (modifiers & MOD_CONTROL ? ControlMask : 0)
 			| (modifiers & MOD_SHIFT ? ShiftMask : 0) | (modifiers & MOD_WIN ? Mod4Mask : 0);
 		grab_failed = 0;
