@@ -174,21 +174,19 @@ namespace FastOpen
                         {
                             if (!ss.StartsWith(".")) ss = "." + ss;
 
-                            // Hashtable.Add throws on a duplicate key, so listing the same
-                            // extension twice, such as "txt,.txt", throws here and _dirMap stays
-                            // null.
-                            extMap.Add(ss, null);
+                            // Listing the same extension twice, such as "txt,.txt", keeps one
+                            // key.
+                            extMap[ss] = null;
                         }
                     }
 
-                    // From this point _dirMap is non-null. If an Add below throws, later reads
-                    // return the partly filled map and do not rebuild it.
+                    // From this point _dirMap is non-null. A folder listed twice is added once.
                     _dirMap = new Hashtable();
                     string[] dirStrs = IncludeDir.Split(',');
                     foreach (string s in dirStrs)
                     {
                         string ss = s.Trim();
-                        if (ss.Length > 0)
+                        if (ss.Length > 0 && !_dirMap.Contains(ss))
                             _dirMap.Add(ss, extMap);
                     }
 
@@ -202,30 +200,30 @@ namespace FastOpen
                     // lookup below.
                     StringBuilder desktopPath = new StringBuilder(260);
                     // 所有用户的程序
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_COMMON_PROGRAMS, false))
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_COMMON_PROGRAMS, false) && !_dirMap.Contains(desktopPath.ToString()))
                         _dirMap.Add(desktopPath.ToString(), extMap);
                     // 程序
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_PROGRAMS, false))
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_PROGRAMS, false) && !_dirMap.Contains(desktopPath.ToString()))
                         _dirMap.Add(desktopPath.ToString(), extMap);
                     // 所有用户的桌面
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_COMMON_DESKTOPDIRECTORY, false))
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_COMMON_DESKTOPDIRECTORY, false) && !_dirMap.Contains(desktopPath.ToString()))
                         _dirMap.Add(desktopPath.ToString(), extMap);
                     // 桌面
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_DESKTOPDIRECTORY, false))
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_DESKTOPDIRECTORY, false) && !_dirMap.Contains(desktopPath.ToString()))
                         _dirMap.Add(desktopPath.ToString(), extMap);
                     // 管理工具
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_COMMON_ADMINTOOLS, false))
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_COMMON_ADMINTOOLS, false) && !_dirMap.Contains(desktopPath.ToString()))
                         _dirMap.Add(desktopPath.ToString(), extMap);
-                    // If a special folder equals a folder already added, including one from
-                    // IncludeDir, Add throws on the duplicate key.
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_ADMINTOOLS, false))
+                    // A special folder that is already in the map, such as one listed in
+                    // IncludeDir, keeps the extension set it was first added with.
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_ADMINTOOLS, false) && !_dirMap.Contains(desktopPath.ToString()))
                         _dirMap.Add(desktopPath.ToString(), extMap);
                     // 启动
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_COMMON_STARTUP, false))
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_COMMON_STARTUP, false) && !_dirMap.Contains(desktopPath.ToString()))
                         _dirMap.Add(desktopPath.ToString(), extMap);
                     // A false return skips the folder, so a missing special folder is left out of
                     // the map and nothing is thrown.
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_STARTUP, false))
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_STARTUP, false) && !_dirMap.Contains(desktopPath.ToString()))
                         _dirMap.Add(desktopPath.ToString(), extMap);
                 }
                 return _dirMap;

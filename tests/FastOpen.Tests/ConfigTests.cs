@@ -32,8 +32,8 @@ namespace FastOpen.Tests
 		{
 			string a = TestDb.NewFolder();
 			string b = TestDb.NewFolder();
-			Config.IncludeExt = " txt, .doc,,";
-			Config.IncludeDir = a + ", " + b;
+			Config.IncludeExt = " txt, .doc,, .txt";
+			Config.IncludeDir = a + ", " + b + ", " + a;
 
 			Hashtable exts = Config.DirMap[a] as Hashtable;
 			Assert.Same(exts, Config.DirMap[b]);
