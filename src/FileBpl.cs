@@ -303,7 +303,7 @@ namespace FastOpen
         /// <summary>
         /// Rewrites the path prefix of every row under oldPath. With oldPath "C:\A" (length 4) and
         /// newPath "C:\B", the row "C:\A\x.txt" (length 10) becomes "C:\B" + right(10 - 4) =
-        /// "C:\B\x.txt".
+        /// "C:\B\x.txt". Only rows inside the folder match, so "C:\AB\y.txt" is left alone.
         /// </summary>
         public static void Update(string oldPath, string newPath)
 		{
@@ -315,7 +315,7 @@ namespace FastOpen
                 OleDbCommand cmd = new OleDbCommand(strSQL, conn);
 				cmd.Parameters.Add(new OleDbParameter("NewPath", OleDbType.VarWChar, 255)).Value = newPath;
                 cmd.Parameters.Add(new OleDbParameter("OldPathLength", OleDbType.Integer)).Value = oldPath.Length;
-                cmd.Parameters.Add(new OleDbParameter("OldPath", OleDbType.VarWChar, 255)).Value = oldPath + "%";
+                cmd.Parameters.Add(new OleDbParameter("OldPath", OleDbType.VarWChar, 255)).Value = oldPath + Path.DirectorySeparatorChar + "%";
                 cmd.ExecuteNonQuery();
 			}
 		}

@@ -64,12 +64,14 @@ namespace FastOpen.Tests
 			FileBpl.Insert("/data/old/a.txt", FileType.Auto);
 			FileBpl.Insert("/data/old/sub/b.txt", FileType.Auto);
 			FileBpl.Insert("/data/other/c.txt", FileType.Auto);
+			FileBpl.Insert("/data/older/d.txt", FileType.Auto);
 
 			FileBpl.Update("/data/old", "/data/renamed");
 
 			Assert.NotNull(Find("/data/renamed/a.txt"));
 			Assert.NotNull(Find("/data/renamed/sub/b.txt"));
 			Assert.NotNull(Find("/data/other/c.txt"));
+			Assert.NotNull(Find("/data/older/d.txt"));
 			Assert.Null(Find("/data/old/a.txt"));
 		}
 
