@@ -65,8 +65,8 @@ namespace FastOpen
 			}
 		}
 		/// <summary>
-		/// Recurses into subfolders. Each call has its own catch, so an unreadable folder is logged
-		/// and skipped while its parent and siblings carry on.
+		/// Recurses into subfolders. Each call has its own catch, so an unreadable or missing folder
+		/// is logged and skipped while its parent and siblings carry on.
 		/// </summary>
 		public static void CreateInDir(OleDbConnection conn, OleDbTransaction trans, string dir, Hashtable extMap)
 		{
@@ -96,6 +96,10 @@ namespace FastOpen
 			catch(UnauthorizedAccessException e)
 			{
                 Utility.Log.Error("Unauthorized Access", e);
+			}
+			catch(DirectoryNotFoundException e)
+			{
+                Utility.Log.Error("Directory Not Found", e);
 			}
 		}
         /// <summary>
@@ -374,6 +378,9 @@ namespace FastOpen
 
             foreach (string dir in Config.DirMap.Keys)
             {
+                // A listed folder that does not exist has nothing to watch.
+                if (!Directory.Exists(dir))
+                    continue;
                 FileSystemWatcher watcher = new FileSystemWatcher(dir);
                 watcher.IncludeSubdirectories = true;
                 // Only name changes are watched (files and folders being created, deleted or

@@ -59,7 +59,7 @@ namespace FastOpen.Tests
 			string dir = TestDb.NewFolder();
 			File.WriteAllText(Path.Combine(dir, "before.txt"), "");
 			Config.IncludeExt = "txt";
-			Config.IncludeDir = dir;
+			Config.IncludeDir = dir + ", " + Path.Combine(dir, "gone");
 
 			FileBpl.CreateIndex(Config.DirMap);
 			FileBpl.StartWatch();
