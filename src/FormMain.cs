@@ -649,9 +649,9 @@ namespace FastOpen
 
 		private void lb_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			// The previously selected row is repainted so its highlight is removed; owner drawing
-			// does not clear it by itself.
-			if(_lbIndex!=-1)
+			// The previously selected row, where the list still holds it, is repainted so its
+			// highlight is removed; owner drawing does not clear it by itself.
+			if(_lbIndex!=-1 && _lbIndex<lb.Items.Count)
 				lb.Invalidate(lb.GetItemRectangle(_lbIndex));
 			_lbIndex=lb.SelectedIndex;
 

@@ -52,6 +52,19 @@ namespace FastOpen.Tests
 		}
 
 		[Fact]
+		public void NarrowerTextAfterPageDownListsTheFewerFiles()
+		{
+			for (int i = 1; i <= 5; i++)
+				FileBpl.Insert("/docs/note" + i + ".txt", FileType.Auto);
+			FormMain form = Type("f:note");
+			Press(form, Keys.PageDown);
+
+			((TextBox)Field(form, "tb")).Text = "f:note3";
+
+			Assert.Equal("note3.txt", Assert.Single(Listed(form)).ToString());
+		}
+
+		[Fact]
 		public void EnterOnAFileThatIsGoneRemovesItsRow()
 		{
 			FileBpl.Insert("/nowhere/ghost.txt", FileType.Auto);
