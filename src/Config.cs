@@ -78,7 +78,7 @@ namespace FastOpen
             set
             {
                 // The file is opened by a relative name, so it resolves against the current
-                // working directory and not against the executable's folder.
+                // working directory, which Main sets to the executable's folder.
                 XmlDocument doc = new XmlDocument();
                 doc.Load("FastOpen.exe.config");
 

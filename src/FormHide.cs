@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -49,6 +50,9 @@ namespace FastOpen
 		[STAThread]
 		static void Main()
 		{
+			// The settings file and the database are opened by relative names; started at logon the
+			// working folder is another one.
+			Directory.SetCurrentDirectory(Application.StartupPath);
 			HideInstance = new FormHide();
 			Application.Run(HideInstance);
 		}

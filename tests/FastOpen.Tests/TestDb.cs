@@ -15,7 +15,7 @@ namespace FastOpen.Tests
 	public static class TestDb
 	{
 		public static readonly string Dir = Path.Combine(Path.GetTempPath(), "FastOpen.Tests." + Guid.NewGuid().ToString("N"));
-		private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+		public static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
 
 		public static void Fresh()
 		{
@@ -27,10 +27,19 @@ namespace FastOpen.Tests
 				Directory.SetCurrentDirectory(Dir);
 			}
 			File.Delete("FastOpen.mdb");
-			using (SqliteConnection conn = new SqliteConnection("Data Source=FastOpen.mdb;Version=3"))
+			Query("FastOpen.mdb", File.ReadAllText(Path.Combine(Bin, "FastOpen.sql")));
+		}
+
+		/// <summary>
+		/// Runs sql on the SQLite database at path, made where there is none; the first column of the
+		/// first row comes back.
+		/// </summary>
+		public static object Query(string path, string sql)
+		{
+			using (SqliteConnection conn = new SqliteConnection("Data Source=" + path + ";Version=3"))
 			{
 				conn.Open();
-				new SqliteCommand(File.ReadAllText(Path.Combine(Bin, "FastOpen.sql")), conn).ExecuteNonQuery();
+				return new SqliteCommand(sql, conn).ExecuteScalar();
 			}
 		}
 
