@@ -605,7 +605,8 @@ namespace FastOpen
             
             string paths = string.Empty;
             
-            foreach(ManagementObject disk in info.Get())
+            ManagementObjectCollection disks = info.Get();
+            foreach(ManagementObject disk in disks)
             {
                 // Name comes back in the form "D:", so appending a backslash makes it comparable
                 // to the system root.
@@ -617,7 +618,10 @@ namespace FastOpen
 
                     paths += dir;
                 }
+                disk.Dispose();
             }
+            disks.Dispose();
+            info.Dispose();
 
             // Drives are joined by commas, such as "d:\\,e:\\". The result is empty when only the
             // system drive exists.

@@ -19,6 +19,8 @@ namespace FastOpen
 		//声明获得Icon的结构和方法
 		[DllImport("Shell32.dll")]
 		public static extern int SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, uint cbFileInfo, uint uFlags); 
+		[DllImport("user32.dll")]
+		public static extern bool DestroyIcon(IntPtr hIcon);
 		public struct SHFILEINFO
 		{
 			public IntPtr hIcon;
@@ -645,6 +647,11 @@ namespace FastOpen
 				}
 			}
 			e.DrawFocusRectangle();
+			// The bold font and the icon made for this row are released once it is drawn.
+			if(font!=e.Font)
+				font.Dispose();
+			if(iconKey!=null)
+				iconKey.Dispose();
 		}
 
 		private void lb_SelectedIndexChanged(object sender, EventArgs e)
@@ -741,10 +748,14 @@ namespace FastOpen
 		private Icon GetIcon(string path)
 		{
 			SHFILEINFO shinfo=new SHFILEINFO();
-			// The small shell icon is returned as an Icon built from the handle; null when the
-			// shell gives no info.
+			// The small shell icon is returned as a copy of the handle's icon, and the shell's
+			// handle is destroyed; null when the shell gives no info.
 			if(SHGetFileInfo(path,0,ref shinfo,100,SHGFI_ICON | SHGFI_SMALLICON)!=0)
-				return Icon.FromHandle(shinfo.hIcon);
+			{
+				Icon icon=(Icon)Icon.FromHandle(shinfo.hIcon).Clone();
+				DestroyIcon(shinfo.hIcon);
+				return icon;
+			}
 			return null;
 		}
 		
