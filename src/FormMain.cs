@@ -272,15 +272,15 @@ namespace FastOpen
 		//处理鼠标滚轮消息
 		protected override void WndProc(ref Message m)
 		{
-			int list;
+			int rows;
 			switch(m.Msg)
 			{
 				case WM_MOUSEWHEEL:
 					// The high word of wParam carries the wheel delta in steps of 120 per notch;
 					// it is negated so rolling toward the user moves the selection down.
-					list=-((((int)m.WParam | (int)0xFF00) >> 16) / 120);
+					rows=-((((int)m.WParam | 0xFF00) >> 16) / 120);
 					if(lb.Items.Count>0)
-						lb.SelectedIndex=(lb.SelectedIndex+list+lb.Items.Count) % lb.Items.Count;
+						lb.SelectedIndex=(lb.SelectedIndex+rows+lb.Items.Count) % lb.Items.Count;
 					break;
 			}
 			base.WndProc(ref m);
@@ -805,8 +805,8 @@ namespace FastOpen
 		private void HandleDict(string text)
 		{
 			lb.Items.Clear();
-			foreach(DictData google in DictBpl.Search(text,30))
-				lb.Items.Add(google);
+			foreach(DictData dict in DictBpl.Search(text,30))
+				lb.Items.Add(dict);
 		}
 		
 		private void HandleWeather(string text)
