@@ -333,12 +333,11 @@ namespace FastOpen
 			else
 				key = 0;
 
-			TextBox tbHotkeyx = sender as TextBox;
-			string hotkey = tbHotkeyx.Text;
+			TextBox tb = sender as TextBox;
 			// A trailing " + " means only modifiers were held when a key was released, so the
 			// half-built text is cleared rather than kept.
-			if (hotkey.EndsWith(" + "))
-				tbHotkeyx.Text = string.Empty;
+			if (tb.Text.EndsWith(" + "))
+				tb.Text = string.Empty;
 			e.Handled = true;
 		}
 
