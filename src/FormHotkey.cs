@@ -360,14 +360,13 @@ namespace FastOpen
 			if (isWinPressed)
 				tbHotkeyStr += "Win + ";
 
-			// Key codes 112–135 are F1–F24, so 112 - 111 gives "F1" and 123 gives "F12". F-keys
-			// are shown even with no modifier held, but letters and digits (48–57, 65–90) are
-			// added only after at least one modifier. A bare letter therefore yields an empty
-			// string.
-			if (key >= 112 && key <= 135)
-				tbHotkeyStr = tbHotkeyStr + "F" + (key - 111).ToString();
+			// F1–F24 are shown by their number, so Keys.F12 gives "F12". F-keys are shown even
+			// with no modifier held, but letters and digits are added only after at least one
+			// modifier. A bare letter therefore yields an empty string.
+			if (key >= (int)Keys.F1 && key <= (int)Keys.F24)
+				tbHotkeyStr = tbHotkeyStr + "F" + (key - (int)Keys.F1 + 1).ToString();
 			else if (tbHotkeyStr.EndsWith(" + "))
-				if ((key >= 48 && key <= 57) || (key >= 65 && key <= 90))
+				if ((key >= (int)Keys.D0 && key <= (int)Keys.D9) || (key >= (int)Keys.A && key <= (int)Keys.Z))
 					tbHotkeyStr = tbHotkeyStr + (char)key;
 			tb.Text = tbHotkeyStr;
 		}
