@@ -198,33 +198,33 @@ namespace FastOpen
 
                     // 260 is the Windows MAX_PATH buffer size. The same buffer is reused for every
                     // lookup below.
-                    StringBuilder desktopPath = new StringBuilder(260);
+                    StringBuilder folderPath = new StringBuilder(260);
                     // 所有用户的程序
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_COMMON_PROGRAMS, false) && !_dirMap.Contains(desktopPath.ToString()))
-                        _dirMap.Add(desktopPath.ToString(), extMap);
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, folderPath, (int)FormHide.CSIDL.CSIDL_COMMON_PROGRAMS, false) && !_dirMap.Contains(folderPath.ToString()))
+                        _dirMap.Add(folderPath.ToString(), extMap);
                     // 程序
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_PROGRAMS, false) && !_dirMap.Contains(desktopPath.ToString()))
-                        _dirMap.Add(desktopPath.ToString(), extMap);
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, folderPath, (int)FormHide.CSIDL.CSIDL_PROGRAMS, false) && !_dirMap.Contains(folderPath.ToString()))
+                        _dirMap.Add(folderPath.ToString(), extMap);
                     // 所有用户的桌面
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_COMMON_DESKTOPDIRECTORY, false) && !_dirMap.Contains(desktopPath.ToString()))
-                        _dirMap.Add(desktopPath.ToString(), extMap);
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, folderPath, (int)FormHide.CSIDL.CSIDL_COMMON_DESKTOPDIRECTORY, false) && !_dirMap.Contains(folderPath.ToString()))
+                        _dirMap.Add(folderPath.ToString(), extMap);
                     // 桌面
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_DESKTOPDIRECTORY, false) && !_dirMap.Contains(desktopPath.ToString()))
-                        _dirMap.Add(desktopPath.ToString(), extMap);
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, folderPath, (int)FormHide.CSIDL.CSIDL_DESKTOPDIRECTORY, false) && !_dirMap.Contains(folderPath.ToString()))
+                        _dirMap.Add(folderPath.ToString(), extMap);
                     // 管理工具
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_COMMON_ADMINTOOLS, false) && !_dirMap.Contains(desktopPath.ToString()))
-                        _dirMap.Add(desktopPath.ToString(), extMap);
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, folderPath, (int)FormHide.CSIDL.CSIDL_COMMON_ADMINTOOLS, false) && !_dirMap.Contains(folderPath.ToString()))
+                        _dirMap.Add(folderPath.ToString(), extMap);
                     // A special folder that is already in the map, such as one listed in
                     // IncludeDir, keeps the extension set it was first added with.
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_ADMINTOOLS, false) && !_dirMap.Contains(desktopPath.ToString()))
-                        _dirMap.Add(desktopPath.ToString(), extMap);
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, folderPath, (int)FormHide.CSIDL.CSIDL_ADMINTOOLS, false) && !_dirMap.Contains(folderPath.ToString()))
+                        _dirMap.Add(folderPath.ToString(), extMap);
                     // 启动
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_COMMON_STARTUP, false) && !_dirMap.Contains(desktopPath.ToString()))
-                        _dirMap.Add(desktopPath.ToString(), extMap);
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, folderPath, (int)FormHide.CSIDL.CSIDL_COMMON_STARTUP, false) && !_dirMap.Contains(folderPath.ToString()))
+                        _dirMap.Add(folderPath.ToString(), extMap);
                     // A false return skips the folder, so a missing special folder is left out of
                     // the map and nothing is thrown.
-                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, desktopPath, (int)FormHide.CSIDL.CSIDL_STARTUP, false) && !_dirMap.Contains(desktopPath.ToString()))
-                        _dirMap.Add(desktopPath.ToString(), extMap);
+                    if (FormHide.SHGetSpecialFolderPath(IntPtr.Zero, folderPath, (int)FormHide.CSIDL.CSIDL_STARTUP, false) && !_dirMap.Contains(folderPath.ToString()))
+                        _dirMap.Add(folderPath.ToString(), extMap);
                 }
                 return _dirMap;
             }
